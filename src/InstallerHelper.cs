@@ -1,0 +1,36 @@
+using System.Collections;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.IO;
+
+namespace BellNotifier
+{
+    [RunInstaller(true)]
+    public class InstallerHelper : Installer
+    {
+        /// <summary>
+        /// MainForm compares ServiceUrl against this same literal to detect an install that never
+        /// received a URL.
+        /// </summary>
+        public const string SERVICE_PLACEHOLDER = "{SERVICE_URL}";
+        public const string LOCATION_ID = "{LOCATION_ID}";
+
+        public override void Install(IDictionary stateSaver)
+        {
+            base.Install(stateSaver);
+
+            string srv = Context.Parameters["UrlValue"];
+            string locationId = Context.Parameters["LocationId"];
+
+            // The installer's assemblypath parameter is the installed exe, so this targets its
+            // config file. The placeholders must match the Settings defaults exactly, or nothing
+            // is substituted.
+            string configPath = Context.Parameters["assemblypath"] + ".config";
+            string content = File.ReadAllText(configPath);
+
+            content = content.Replace(SERVICE_PLACEHOLDER, srv);
+            content = content.Replace(LOCATION_ID, locationId);
+            File.WriteAllText(configPath, content);
+        }
+    }
+}
