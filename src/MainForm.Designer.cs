@@ -40,6 +40,7 @@ namespace BellNotifier
             this.panelStop.Name = "panelStop";
             this.panelStop.Size = new System.Drawing.Size(480, 86);
             this.panelStop.TabIndex = 1;
+            this.panelStop.Visible = false;
             // 
             // btnStop
             // 
