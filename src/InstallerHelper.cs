@@ -22,6 +22,13 @@ namespace BellNotifier
             string srv = Context.Parameters["UrlValue"];
             string locationId = Context.Parameters["LocationId"];
 
+            // Without both values the placeholders stay, so MainForm reports the missing
+            // configuration instead of polling nowhere or failing to parse the location.
+            if (string.IsNullOrEmpty(srv) || string.IsNullOrEmpty(locationId))
+            {
+                return;
+            }
+
             // The installer's assemblypath parameter is the installed exe, so this targets its
             // config file. The placeholders must match the Settings defaults exactly, or nothing
             // is substituted.

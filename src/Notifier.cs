@@ -63,16 +63,16 @@ namespace BellNotifier
             // same timestamps.
             try
             {
+                // This is set before the backlog call too, so a slow backlog holds later ticks
+                // back and no two polls run with the same timestamps.
+                requestInProgress = true;
+
                 // The backlog since lastOrderId is fetched once before normal polling and retried
                 // each tick until it succeeds.
                 if (!olderOrdersRequested)
                 {
                     olderOrdersRequested = await GetOlderOrders(lastOrderId);
                 }
-
-                // This is set only after the backlog call, which has its own olderOrdersPending
-                // guard.
-                requestInProgress = true;
 
                 HttpResponseMessage response = await MakeRequest();
                 if (response.IsSuccessStatusCode)

@@ -18,11 +18,17 @@ namespace BellNotifier
 
             var installer = new InstallerHelper { Context = new InstallContext() };
             installer.Context.Parameters["UrlValue"] = "http://127.0.0.1:8080/Shop/";
-            installer.Context.Parameters["LocationId"] = "7";
             installer.Context.Parameters["assemblypath"] = exe;
+            // Without a location both placeholders stay, so the program reports the missing
+            // configuration.
             installer.Install(new Hashtable());
-
             string config = File.ReadAllText(exe + ".config");
+            Assert.Contains("<value>{SERVICE_URL}</value>", config);
+            Assert.Contains("<value>{LOCATION_ID}</value>", config);
+
+            installer.Context.Parameters["LocationId"] = "7";
+            installer.Install(new Hashtable());
+            config = File.ReadAllText(exe + ".config");
             Assert.Contains("<value>http://127.0.0.1:8080/Shop/</value>", config);
             Assert.Contains("<value>7</value>", config);
             Directory.Delete(folder, true);
