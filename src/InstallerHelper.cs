@@ -9,11 +9,11 @@ namespace BellNotifier
     public class InstallerHelper : Installer
     {
         /// <summary>
-        /// MainForm compares ServiceUrl against this same literal to detect an install that never
+        /// MainForm compares ServiceUrl against this placeholder to detect an install that never
         /// received a URL.
         /// </summary>
         public const string SERVICE_PLACEHOLDER = "{SERVICE_URL}";
-        public const string LOCATION_ID = "{LOCATION_ID}";
+        public const string LOCATION_PLACEHOLDER = "{LOCATION_ID}";
 
         public override void Install(IDictionary stateSaver)
         {
@@ -36,7 +36,7 @@ namespace BellNotifier
             string content = File.ReadAllText(configPath);
 
             content = content.Replace(SERVICE_PLACEHOLDER, srv);
-            content = content.Replace(LOCATION_ID, locationId);
+            content = content.Replace(LOCATION_PLACEHOLDER, locationId);
             File.WriteAllText(configPath, content);
         }
     }
