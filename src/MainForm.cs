@@ -24,7 +24,7 @@ namespace BellNotifier
 
             // If the placeholder is still present, the form stays with a null notifier and nothing
             // polls.
-            if (Properties.Settings.Default.ServiceUrl == "{SERVICE_URL}")
+            if (Properties.Settings.Default.ServiceUrl == InstallerHelper.SERVICE_PLACEHOLDER)
             {
                 MessageBox.Show("Configuration missing", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
