@@ -29,7 +29,7 @@ namespace BellNotifier
         };
 
         private readonly string baseUrl;
-        private readonly string url;
+        private readonly string orderUrl;
         private readonly int locationId;
 
         /// <summary>
@@ -42,11 +42,11 @@ namespace BellNotifier
 
         private int lastOrderId;
 
-        public Notifier(string url, int locationId, int lastOrderId)
+        public Notifier(string baseUrl, int locationId, int lastOrderId)
         {
-            this.url = url + "order.php";
+            this.orderUrl = baseUrl + "order.php";
             this.locationId = locationId;
-            this.baseUrl = url;
+            this.baseUrl = baseUrl;
 
             timer.Tick += OnTick;
             this.lastOrderId = lastOrderId;
@@ -235,7 +235,7 @@ namespace BellNotifier
 
         private async Task<HttpResponseMessage> MakeRequest()
         {
-            var message = new HttpRequestMessage(HttpMethod.Post, url)
+            var message = new HttpRequestMessage(HttpMethod.Post, orderUrl)
             {
                 Content = new FormUrlEncodedContent(new[] {
                     new KeyValuePair<string, string>(
