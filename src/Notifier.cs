@@ -103,14 +103,9 @@ namespace BellNotifier
                 DateTime date = DateTime.Parse(item.Attributes.GetNamedItem("created").InnerText);
 
                 // A locationId of 0 accepts orders for every location.
-                if ((locId == locationId || locationId == 0))
+                if (locId == locationId || locationId == 0)
                 {
-                    var arg = new OrderEventArgs(
-                        "order",
-                        id,
-                        date
-                    );
-                    NotificationReceived?.Invoke(this, arg);
+                    NotificationReceived?.Invoke(this, new OrderEventArgs("order", id, date));
                 }
             }
         }
@@ -149,12 +144,7 @@ namespace BellNotifier
                     if (GetLocationIdFromNode(node) == locationId || locationId == 0)
                     {
                         // Live messages carry no time, so the local arrival time is used.
-                        var arg = new OrderEventArgs(
-                            channel,
-                            GetIdFromNode(node),
-                            DateTime.Now
-                        );
-                        NotificationReceived?.Invoke(this, arg);
+                        NotificationReceived?.Invoke(this, new OrderEventArgs(channel, GetIdFromNode(node), DateTime.Now));
                     }
                 }
             }
