@@ -152,19 +152,17 @@ namespace BellNotifier
 
         private int GetIdFromNode(XmlNode node)
         {
-            string s = node.InnerText;
             // Takes the number after "order_id" in the message text, e.g. "order_id": 42 gives 42,
             // or 0 when it is absent.
-            var regex = new Regex("\"order_id\\\"\\s*:\\s*([0-9]+)");
-            var match = regex.Match(s);
+            var regex = new Regex("\"order_id\"\\s*:\\s*([0-9]+)");
+            var match = regex.Match(node.InnerText);
             return match.Success ? int.Parse(match.Groups[1].Value) : 0;
         }
 
         private int GetLocationIdFromNode(XmlNode node)
         {
-            string s = node.InnerText;
-            var regex = new Regex("\"location_id\\\"\\s*:\\s*([0-9]+)");
-            var match = regex.Match(s);
+            var regex = new Regex("\"location_id\"\\s*:\\s*([0-9]+)");
+            var match = regex.Match(node.InnerText);
             return match.Success ? int.Parse(match.Groups[1].Value) : 0;
         }
 
