@@ -61,7 +61,7 @@ namespace BellNotifier
                 ringingId = e.OrderId;
                 RingBell();
 
-                txtOrders.AppendText($"{ e.Date.ToString("HH:mm:ss")}: New order arrived!\r\n");
+                txtOrders.AppendText($"{e.Date:HH:mm:ss}: New order arrived!\r\n");
                 notifyIcon.ShowBalloonTip(2000, "Bell Notifier", "New order arrived!", ToolTipIcon.Info);
             }
             else
